@@ -13,7 +13,8 @@ namespace QuizApp.Models
         /// </summary>
         Hard = 3,
         Again,
-        NeverMore
+        NeverMore,
+        Eternal
     }
 
     public class QuestionMetadata

@@ -347,7 +347,7 @@ order by q.QuestionText", true, group.Id, query);
         }
         public int GetHardQuestionsInitialCount() => _hardQuestionsInitialCount.Value.Value;
 
-        public (ChartDataPoint[], ChartDataPoint[], ChartDataPoint[], ChartDataPoint[]) GetChartData()
+        public (ChartDataPoint[] AllCounts, ChartDataPoint[] EasyCounts, ChartDataPoint[] HardCounts, ChartDataPoint[] NeverMoreCounts) GetChartData()
         {
             // Left joins keep groups that have no matching metadata, giving them a count of 0
             // rather than leaving them out. The status filter sits in the join, not in WHERE, for

@@ -155,10 +155,10 @@ namespace QuizApp.ViewModels
                     AnswersCount = QS.GetAnswersCount();
 
                     var charts = QS.GetChartData();
-                    AllCounts = charts.All;
-                    EasyCounts = charts.Easy;
-                    HardCounts = charts.Hard;
-                    NeverMoreCounts = charts.NeverMore;
+                    AllCounts = charts.AllCounts;
+                    EasyCounts = charts.EasyCounts;
+                    HardCounts = charts.HardCounts;
+                    NeverMoreCounts = charts.NeverMoreCounts;
                 });
             });
         }
