@@ -3,6 +3,7 @@ using QuizApp.Models;
 using SQLite;
 using Xamarin.Essentials;
 
+[assembly: Xamarin.Forms.Dependency(typeof(QuizApp.Services.Database))]
 namespace QuizApp.Services
 {
     /// <summary>

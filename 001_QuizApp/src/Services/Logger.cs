@@ -5,6 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 
+[assembly: Dependency(typeof(QuizApp.Services.Logger))]
 namespace QuizApp.Services
 {
     public class Logger

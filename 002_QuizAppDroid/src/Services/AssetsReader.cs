@@ -2,6 +2,7 @@ using Android.App;
 using QuizApp.Services;
 using System.IO;
 
+[assembly: Xamarin.Forms.Dependency(typeof(QuizApp.Droid.Services.AssetsReader))]
 namespace QuizApp.Droid.Services
 {
     /// <summary>

@@ -3,6 +3,7 @@ using QuizApp.Services;
 
 using AndroidAudio = Android.Media;
 
+[assembly: Xamarin.Forms.Dependency(typeof(QuizApp.Droid.Services.AudioPlayer))]
 namespace QuizApp.Droid.Services
 {
     public class AudioPlayer : IAudioPlayer
