@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using Newtonsoft.Json;
@@ -38,6 +39,11 @@ namespace QuizApp.Tests
             billing.StoreRefusesConnection = false;
             billing.StorePurchaseError = PurchaseError.BillingUnavailable;
             store?.Invoke(billing);
+            // A phone starts the app in a new process; here the app's services of an earlier run are dropped instead.
+            DependencyService.RegisterSingleton<Settings>(null);
+            DependencyService.RegisterSingleton<QuestionsStore>(null);
+            DependencyService.RegisterSingleton<DailyImage>(null);
+            DependencyService.RegisterSingleton<InAppBilling>(null);
 
             Console.SetIn(_keyboard);
             Console.SetOut(_display);
@@ -54,6 +60,20 @@ namespace QuizApp.Tests
         public QuestionsStore Store => DependencyService.Get<QuestionsStore>();
 
         public Settings Settings => DependencyService.Get<Settings>();
+
+        /// <summary>A store that holds the pro version, bought by the test's own call.</summary>
+        public static void Paid(InAppBillingImplementation store) => store.StorePurchases.Add(new InAppBillingPurchase
+        {
+            ProductId = "pro_version", State = PurchaseState.Purchased, TransactionDateUtc = DateTime.UtcNow, PurchaseToken = "token"
+        });
+
+        /// <summary>The stored review data of the question with this text.</summary>
+        public QuestionMetadata Stored(string questionText)
+        {
+            var db = new Database().Connection;
+            var id = db.Table<Question>().First(q => q.QuestionText == questionText).Id;
+            return db.Table<QuestionMetadata>().First(m => m.QuestionId == id);
+        }
 
         public void PointEndpointsAt(string address)
         {
