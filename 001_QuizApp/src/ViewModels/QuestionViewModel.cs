@@ -41,8 +41,7 @@ namespace QuizApp.ViewModels
         public QuestionViewModel()
         {
             LoadQuestionCommand = new Command(LoadQuestion);
-            // The context button uses the same help link check as the answers page.
-            ContextCommand = new Command(NavigateToHelp, HasHelpAndIsNotBusy);
+            ContextCommand = new Command(NavigateToContext, () => IsNotBusy);
             AnswersCommand = new Command(NavigateToAnswers, () => IsNotBusy);
         }
 
@@ -55,36 +54,26 @@ namespace QuizApp.ViewModels
                     _question = QS.GetQuestion(QuestionID);
                     Text = _question.QuestionText ?? string.Empty;
                     SetTitle(_question.GroupId);
+                    ContextInfoArrowVisible = _question.ContextId.HasValue && !QS.GetContextWasShown(_question.ContextId.Value);
 
                     await Load();
                 });
             },
             nameof(LoadQuestion));
 
-            // Runs after loading, because the help link is known only once the question has
+            // Runs after loading, so the context button is enabled again once the question has
             // loaded.
             ContextCommand.ChangeCanExecute();
         }
 
-        private async void NavigateToHelp()
+        private async void NavigateToContext()
         {
             await ExecuteIfNotBusyAsync(async () =>
             {
-                await Browser.OpenAsync(_question.Help);
-                await Task.Delay(1000);
+                // A question without a context opens the page with -1, which shows "No context info".
+                await Shell.Current.GoToAsync($"ContextPage?id={_question.ContextId ?? -1}");
             },
-            nameof(NavigateToHelp));
-        }
-
-        private bool HasHelpAndIsNotBusy()
-        {
-            var canExecute = false;
-            if (!IsBusy)
-            {
-                canExecute = !string.IsNullOrEmpty(_question?.Help);
-            }
-
-            return canExecute;
+            nameof(NavigateToContext));
         }
 
         private async void NavigateToAnswers()
