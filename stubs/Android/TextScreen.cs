@@ -313,8 +313,9 @@ namespace Xamarin.Forms.Platform.Android
         static object[] ListItems(IEnumerable source, bool grouped) =>
             (source ?? new object[0]).Cast<object>().SelectMany(entry => grouped ? ((IEnumerable)entry).Cast<object>() : new[] { entry }).ToArray();
 
-        /// <summary>A choice is picked by its index or by the text shown for it.</summary>
-        static int IndexOf(string argument, IList<string> texts) => int.TryParse(argument, out var index) ? index : texts.IndexOf(argument);
+        /// <summary>A choice is picked by the text shown for it, or else by its index.</summary>
+        static int IndexOf(string argument, IList<string> texts) =>
+            texts.Contains(argument) ? texts.IndexOf(argument) : int.TryParse(argument, out var index) ? index : -1;
 
         void Execute(string line)
         {

@@ -23,11 +23,11 @@ namespace Syncfusion.XForms.ComboBox
 
         public static readonly BindableProperty SelectedIndexProperty =
             BindableProperty.Create(nameof(SelectedIndex), typeof(int), typeof(SfComboBox), -1, BindingMode.TwoWay,
-                propertyChanged: (b, o, n) => ((SfComboBox)b).SelectedItem = ((SfComboBox)b).ItemAt((int)n));
+                propertyChanged: (b, o, n) => ((SfComboBox)b).FollowIndex());
 
         public static readonly BindableProperty SelectedItemProperty =
             BindableProperty.Create(nameof(SelectedItem), typeof(object), typeof(SfComboBox), null, BindingMode.TwoWay,
-                propertyChanged: (b, o, n) => ((SfComboBox)b).SelectedIndex = ((SfComboBox)b).IndexOf(n));
+                propertyChanged: (b, o, n) => ((SfComboBox)b).FollowItem());
 
         public static readonly BindableProperty TextColorProperty =
             BindableProperty.Create(nameof(TextColor), typeof(Color), typeof(SfComboBox), Color.Default);
@@ -73,17 +73,29 @@ namespace Syncfusion.XForms.ComboBox
         public string DisplayText(object item) =>
             string.IsNullOrEmpty(DisplayMemberPath) ? item?.ToString() : item?.GetType().GetProperty(DisplayMemberPath)?.GetValue(item)?.ToString();
 
-        object ItemAt(int index) => index >= 0 && index < Items.Length ? Items[index] : null;
+        // Index and item follow each other, each set only when it differs: a change that a binding
+        // turns back is then not queued again while it is being set.
+        void FollowIndex()
+        {
+            var item = SelectedIndex >= 0 && SelectedIndex < Items.Length ? Items[SelectedIndex] : null;
+            if (!Equals(item, SelectedItem))
+                SelectedItem = item;
+        }
 
-        int IndexOf(object item) => System.Array.IndexOf(Items, item);
+        void FollowItem()
+        {
+            var index = System.Array.IndexOf(Items, SelectedItem);
+            if (index != SelectedIndex)
+                SelectedIndex = index;
+        }
 
         static void OnItemsChanged(BindableObject bindable, object oldValue, object newValue)
         {
             var comboBox = (SfComboBox)bindable;
             if (comboBox.SelectedItem != null)
-                comboBox.SelectedIndex = comboBox.IndexOf(comboBox.SelectedItem);
+                comboBox.FollowItem();
             else
-                comboBox.SelectedItem = comboBox.ItemAt(comboBox.SelectedIndex);
+                comboBox.FollowIndex();
         }
     }
 }
