@@ -19,7 +19,7 @@ namespace QuizApp.Tests
     /// Runs the app as the phone starts it (MainActivity through the stand-in phone) on a fresh data
     /// set, types the user's commands and returns each screen the text mode prints.
     /// </summary>
-    sealed class Phone : IDisposable
+    public sealed class Phone : IDisposable
     {
         readonly Keyboard _keyboard = new Keyboard();
         readonly Display _display = new Display();
@@ -99,6 +99,9 @@ namespace QuizApp.Tests
 
         public void Dispose()
         {
+            // An alert left open would hold the app's locks, which outlive this run in the test process.
+            while (Screen.Contains("*** "))
+                Do("no");
             _keyboard.Lines.Add("quit");
             _thread.Join(TimeSpan.FromSeconds(30));
             Console.SetIn(_oldIn);
