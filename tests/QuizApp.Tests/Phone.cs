@@ -75,10 +75,11 @@ namespace QuizApp.Tests
             return db.Table<QuestionMetadata>().First(m => m.QuestionId == id);
         }
 
-        public void PointEndpointsAt(string address)
+        /// <summary>Points the hidden image and log endpoints at an address, written the way the app reads them.</summary>
+        public static void PointEndpointsAt(string address)
         {
-            Settings.Set("i", JsonConvert.SerializeObject(address.Zipp()));
-            Settings.Set("l", JsonConvert.SerializeObject(address.Zipp()));
+            DependencyService.Get<Settings>().Set("i", JsonConvert.SerializeObject(address.Zipp()));
+            DependencyService.Get<Settings>().Set("l", JsonConvert.SerializeObject(address.Zipp()));
         }
 
         public string Do(params string[] commands)
