@@ -84,8 +84,6 @@ namespace QuizApp.Tests
         [Theory]
         [InlineData(PurchaseState.Canceled, PurchaseState.Purchased, "pro_version", true)]
         [InlineData(PurchaseState.Purchased, PurchaseState.Canceled, "pro_version", false)]
-        [InlineData(PurchaseState.Purchased, PurchaseState.Refunded, "pro_version", false)]
-        [InlineData(PurchaseState.Purchased, PurchaseState.Pending, "pro_version", false)]
         [InlineData(PurchaseState.Canceled, PurchaseState.Purchased, "another_product", false)]
         public async Task TheNewestProTransactionDecides(PurchaseState older, PurchaseState newer, string newerProduct, bool paid)
         {

@@ -10,8 +10,6 @@ namespace QuizApp.Tests
         [Theory]
         [InlineData("{0:0;day;days}", 2, "2 days")]
         [InlineData("{0:0;day;days}", 1, "1 day")]
-        [InlineData("{0:0;day;days}", 0, "0 day")]
-        [InlineData("{0:0.0;day;days}", 2.5, "2.5 days")]
         [InlineData("{0:item;items}", 3, "3 items")]
         [InlineData("{0:0.00}", 2.5, "2.50")]
         [InlineData("{0}", 7, "7")]

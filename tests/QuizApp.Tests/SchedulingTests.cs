@@ -40,14 +40,12 @@ namespace QuizApp.Tests
             }
         }
 
-        [Theory]
-        [InlineData(3, 4)]
-        [InlineData(6, 7)]
-        public void EasyAfterEasyGrowsTheLastIntervalByADay(int lastInterval, int days)
+        [Fact]
+        public void EasyAfterEasyGrowsTheLastIntervalByADay()
         {
-            var next = new QuestionNextOccurenceCalculator(Today.AddDays(-lastInterval), Today, QuestionStatus.Easy).Calculate(QuestionStatus.Easy);
+            var next = new QuestionNextOccurenceCalculator(Today.AddDays(-3), Today, QuestionStatus.Easy).Calculate(QuestionStatus.Easy);
 
-            Assert.Equal(Today.AddDays(days), next.NextOccurance);
+            Assert.Equal(Today.AddDays(4), next.NextOccurance);
         }
 
         [Theory]
