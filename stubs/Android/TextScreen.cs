@@ -26,7 +26,7 @@ namespace Xamarin.Forms.Platform.Android
         readonly Queue<AlertArguments> _alerts = new Queue<AlertArguments>();
         readonly ConditionalWeakTable<VisualElement, ITextRenderer> _renderers = new ConditionalWeakTable<VisualElement, ITextRenderer>();
         List<object> _targets = new List<object>();
-        readonly Dictionary<View, List<string>> _itemTexts = new Dictionary<View, List<string>>();
+        readonly Dictionary<View, List<(object Item, string Text)>> _listItems = new Dictionary<View, List<(object Item, string Text)>>();
         Application _application;
         int _operations;
         bool _quit;
@@ -205,7 +205,7 @@ namespace Xamarin.Forms.Platform.Android
             var page = CurrentPage;
             var text = new StringBuilder();
             targets = new List<object>();
-            _itemTexts.Clear();
+            _listItems.Clear();
             if (page == null)
                 return "(no page)";
             text.AppendLine($"==== {page.Title} ====");
@@ -283,7 +283,7 @@ namespace Xamarin.Forms.Platform.Android
         {
             text.AppendLine($"{indent}[{Number(targets, list)}] list{Disabled(IsEnabled(list))}");
             var index = 0;
-            var itemTexts = _itemTexts[list] = new List<string>();
+            var items = _listItems[list] = new List<(object Item, string Text)>();
             foreach (var entry in source ?? new object[0])
             {
                 foreach (var item in grouped ? new[] { entry }.Concat(((IEnumerable)entry).Cast<object>()) : new[] { entry })
@@ -303,15 +303,12 @@ namespace Xamarin.Forms.Platform.Android
                         Walk(view, "", lines, targets);
                     }
                     if (!isHeader)
-                        itemTexts.Add(lines.ToString().Split(Environment.NewLine)[0]);
+                        items.Add((item, lines.ToString().Split(Environment.NewLine)[0]));
                     var prefix = isHeader ? $"{indent}  -- " : $"{indent}  {index++}) ";
                     text.AppendLine(prefix + lines.ToString().TrimEnd().Replace(Environment.NewLine, Environment.NewLine + new string(' ', prefix.Length)));
                 }
             }
         }
-
-        static object[] ListItems(IEnumerable source, bool grouped) =>
-            (source ?? new object[0]).Cast<object>().SelectMany(entry => grouped ? ((IEnumerable)entry).Cast<object>() : new[] { entry }).ToArray();
 
         /// <summary>A choice is picked by the text shown for it, or else by its index.</summary>
         static int IndexOf(string argument, IList<string> texts) =>
@@ -323,8 +320,8 @@ namespace Xamarin.Forms.Platform.Android
             var command = words.Length > 0 ? words[0] : "";
             if (command == "back")
             {
-                if (!CurrentPage.SendBackButtonPressed() && _application.MainPage is Shell shell && shell.CurrentItem?.CurrentItem?.Stack.Count > 1)
-                    _ = shell.Navigation.PopAsync();
+                // As Android's back key does: the main page decides, and Shell pops its visible page.
+                _application.MainPage.SendBackButtonPressed();
                 return;
             }
             if (words.Length < 2 || !int.TryParse(words[1], out var number) || number < 1)
@@ -364,8 +361,8 @@ namespace Xamarin.Forms.Platform.Android
                 case ("pick", SfComboBox comboBox) when IsEnabled(comboBox) && IndexOf(argument, comboBox.Items.Select(comboBox.DisplayText).ToList()) is var choice && choice >= 0 && choice < comboBox.Items.Length:
                     comboBox.SelectedIndex = choice;
                     break;
-                case ("pick", SelectableItemsView collectionView) when IsEnabled(collectionView) && IndexOf(argument, _itemTexts[collectionView]) is var row && row >= 0 && row < _itemTexts[collectionView].Count:
-                    collectionView.SelectedItem = ListItems(collectionView.ItemsSource, (collectionView as GroupableItemsView)?.IsGrouped == true)[row];
+                case ("pick", SelectableItemsView collectionView) when IsEnabled(collectionView) && IndexOf(argument, _listItems[collectionView].Select(i => i.Text).ToList()) is var row && row >= 0 && row < _listItems[collectionView].Count:
+                    collectionView.SelectedItem = _listItems[collectionView][row].Item;
                     break;
                 default:
                     Console.WriteLine($"Cannot {line} here. {Help}");
