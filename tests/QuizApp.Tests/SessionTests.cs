@@ -71,6 +71,17 @@ namespace QuizApp.Tests
         }
 
         [Fact]
+        public void TheGoalAboveTheDueCountIsCappedByWhatWasDueWhenTheLimitWasSet()
+        {
+            using var phone = new Phone();
+            for (var id = 1; id <= 6; id++)
+                phone.Store.SetQuestionStatus(id, QuestionStatus.Easy);
+
+            phone.Do("tap 4");
+            Assert.Contains("6/12", phone.Do("tap 4"));
+        }
+
+        [Fact]
         public void WithNothingDueTheUserIsToldThereIsNothingToAnswer()
         {
             using var phone = new Phone();

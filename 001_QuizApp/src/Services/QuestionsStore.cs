@@ -288,10 +288,10 @@ order by q.QuestionText", true, group.Id, query);
             return result;
         }
         /// <summary>
-        /// The daily goal, capped by how many questions are due today, so the target never exceeds
-        /// what is available.
+        /// The daily goal, capped by how many questions were due when the limit was last updated
+        /// (those still due plus those answered since), so the target never exceeds what is available.
         /// </summary>
-        public int DailyQuestionsGoalOrRemeining => Math.Min(GetTodaysRemainingQuestionsCount(), _settings.Get("Settings_DailyQuestionsGoal", 20));
+        public int DailyQuestionsGoalOrRemeining => Math.Min(GetTodaysRemainingQuestionsCount() + GetTodayAnsweredQuestionsCount() - _dailyQuestionsLimit.Value.Value, _settings.Get("Settings_DailyQuestionsGoal", 20));
         /// <summary>
         /// The stored value is the count already answered today when the limit was last updated;
         /// the goal is added on top of it.
