@@ -25,7 +25,6 @@ namespace QuizApp.Views
     public QuestionsOverviewPage()
         {
             InitializeComponent();
-      Shell.Current.Navigating += ShellNavigating;
         }
 
     private void ShellNavigating(object sender, ShellNavigatingEventArgs e)
@@ -45,10 +44,18 @@ namespace QuizApp.Views
     protected override void OnAppearing()
     {
       base.OnAppearing();
+      // Listens to the shell only while shown, so a page that is gone keeps no handler on it.
+      Shell.Current.Navigating += ShellNavigating;
       // Reloads counts every time the page appears, so totals stay current after returning from a
       // session.
       if (BindingContext is QuestionsOverviewViewModel model)
         model.LoadOverviewCommand.Execute(null);
+    }
+
+    protected override void OnDisappearing()
+    {
+      base.OnDisappearing();
+      Shell.Current.Navigating -= ShellNavigating;
     }
   }
 }
