@@ -28,7 +28,8 @@ namespace QuizApp.Services
             var logsJson = new ByteArrayContent(Compressor.Zip(JsonConvert.SerializeObject(logs)));
             var logsApiUrl = settings.Get<string>("l", string.Empty);
             var logsApiUrlUn = Compressor.Unzipp(JsonConvert.DeserializeObject<byte[]>(logsApiUrl));
-            await _httpClient.PostAsync(logsApiUrlUn, logsJson);
+            // An error status throws too, so the caller keeps the logs.
+            (await _httpClient.PostAsync(logsApiUrlUn, logsJson)).EnsureSuccessStatusCode();
         }
     }
 }

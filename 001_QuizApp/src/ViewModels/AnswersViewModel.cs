@@ -328,9 +328,12 @@ namespace QuizApp.ViewModels
 
         private async void UpdateQuestionDynamicOrderAndNavigate()
         {
-            // Not wrapped in ExecuteIfNotBusyAsync, so repeated taps can run it more than once.
-            QS.IncQuestionDynamicOrder(QuestionID);
-            await NavigateToQuestionOrOverview();
+            await ExecuteIfNotBusyAsync(async () =>
+            {
+                QS.IncQuestionDynamicOrder(QuestionID);
+                await NavigateToQuestionOrOverview();
+            },
+            nameof(UpdateQuestionDynamicOrderAndNavigate));
         }
 
         private async Task NavigateToQuestionOrOverview()

@@ -11,6 +11,8 @@ namespace QuizApp.Views
     [DesignTimeVisible(false)]
     public partial class QuestionPage : ContentPage
     {
+        bool _isShaking;
+
         public string QuestionId
         {
             set 
@@ -44,10 +46,13 @@ namespace QuizApp.Views
 
         /// <summary>
         /// Runs until lblArrow is hidden. Each pass is a 1000 ms pause and seven 100 ms moves, so
-        /// up to 1.7 s can pass before the hide is noticed.
+        /// up to 1.7 s can pass before the hide is noticed. Only one loop runs at a time.
         /// </summary>
         public async void ShakeAnimation()
         {
+            if (_isShaking)
+                return;
+            _isShaking = true;
             while (lblArrow.IsVisible)
             {
                 await Task.Delay(1000);
@@ -63,12 +68,13 @@ namespace QuizApp.Views
                 lblArrow.TranslationX = 0;
                 lblArrow.TranslationY = -1;
             }
+            _isShaking = false;
         }
 
         private void LblArrow_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             // PropertyChanged fires for every property, so only a change of IsVisible to true
-            // starts a loop. Hiding lets the running loop end by itself.
+            // starts a loop, unless one still runs. Hiding lets the running loop end by itself.
             if (e.PropertyName == "IsVisible" && lblArrow.IsVisible)
             {
                 ShakeAnimation();

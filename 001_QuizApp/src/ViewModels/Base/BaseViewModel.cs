@@ -124,8 +124,7 @@ namespace QuizApp.ViewModels.Base
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            // Returns the value as it came, not inverted.
-            return value;
+            return !(bool)value;
         }
 
         #endregion
