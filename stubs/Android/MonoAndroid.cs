@@ -51,6 +51,11 @@ namespace Android.Content.Res
         public long StartOffset { get; }
 
         public long Length { get; }
+
+        /// <summary>The stand-in holds only the file's path, so there is no descriptor to release.</summary>
+        public void Close()
+        {
+        }
     }
 }
 

@@ -25,6 +25,8 @@ namespace QuizApp.Droid.Services
             _player.Reset();
             var afd = Application.Context.Assets.OpenFd(fileName);
             _player.SetDataSource(afd.FileDescriptor, afd.StartOffset, afd.Length);
+            // The player keeps its own copy of the descriptor, so this one is closed at once.
+            afd.Close();
             _player.PrepareAsync();
         }
     }
