@@ -5,7 +5,7 @@ using System.Windows.Input;
 using QuizApp.Models;
 using QuizApp.ViewModels.Base;
 using Xamarin.Forms;
-using QrStrings = QuizApp.Resources.Strings.AppResources;
+using QuizApp.Resources.Strings;
 
 namespace QuizApp.ViewModels
 {
@@ -118,7 +118,7 @@ namespace QuizApp.ViewModels
                 var id = QS.GetNextHardQuestionId();
                 if (id == -1)
                 {
-                    await Shell.Current.DisplayAlert(QrStrings.Info, QrStrings.NoQuestionsToRepeat, QrStrings.Ok);
+                    await Shell.Current.DisplayAlert(AppResources.Info, AppResources.NoQuestionsToRepeat, AppResources.Ok);
                     return;
                 }
 

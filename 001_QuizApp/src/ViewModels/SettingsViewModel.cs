@@ -7,7 +7,7 @@ using QuizApp.Services;
 using QuizApp.ViewModels.Base;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
-using QrStrings = QuizApp.Resources.Strings.AppResources;
+using QuizApp.Resources.Strings;
 
 namespace QuizApp.ViewModels
 {
@@ -58,9 +58,9 @@ namespace QuizApp.ViewModels
                         // Alert is not awaited, so the setter returns before the user dismisses
                         // it.
                         Shell.Current.DisplayAlert(
-                            QrStrings.Alert,
-                            QrStrings.PleaseBuyAPro,
-                            QrStrings.Ok);
+                            AppResources.Alert,
+                            AppResources.PleaseBuyAPro,
+                            AppResources.Ok);
 
                         OnPropertyChanged(nameof(DailyLimit));
                     }
@@ -100,8 +100,8 @@ namespace QuizApp.ViewModels
 
         async Task ResetStatisticsAsync()
         {
-            if (!await Shell.Current.DisplayAlert(QrStrings.Alert, QrStrings.YourProgressWillBeLost, QrStrings.Yes,
-                QrStrings.No))
+            if (!await Shell.Current.DisplayAlert(AppResources.Alert, AppResources.YourProgressWillBeLost, AppResources.Yes,
+                AppResources.No))
             {
                 // Declining turns the switch back off; setting false does not start another reset.
                 ResetStatistics = false;
@@ -163,9 +163,9 @@ namespace QuizApp.ViewModels
                     _settings.Set("Settings_TestFromNiveau", 0);
 
                     Shell.Current.DisplayAlert(
-                        QrStrings.Alert,
-                        QrStrings.PleaseBuyAPro,
-                        QrStrings.Ok);
+                        AppResources.Alert,
+                        AppResources.PleaseBuyAPro,
+                        AppResources.Ok);
 
                     OnPropertyChanged(nameof(SelectedNiveau));
                 }
