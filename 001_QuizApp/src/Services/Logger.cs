@@ -70,8 +70,7 @@ namespace QuizApp.Services
                 // Keeps the 51 newest rows by Id. With Ids 1 to 60, the subquery selects Id 10 and
                 // rows 1 to 9 are deleted. With 51 or fewer rows the subquery is empty and nothing
                 // is deleted.
-                string stmt = "DELETE FROM Log as l WHERE l.Id < (select Id FROM Log ORDER BY Id DESC LIMIT -1 OFFSET 50)";
-                _ = _db.Connection.Execute(stmt);
+                _db.Connection.Execute("DELETE FROM Log as l WHERE l.Id < (select Id FROM Log ORDER BY Id DESC LIMIT -1 OFFSET 50)");
 
                 ret = _db.Connection.Table<Log>().ToArray();
             });
@@ -81,8 +80,7 @@ namespace QuizApp.Services
 
         private void Clean()
         {
-            string stmt = "DELETE FROM Log";
-            _ = _db.Connection.Execute(stmt);
+            _db.Connection.Execute("DELETE FROM Log");
         }
     }
 }

@@ -127,11 +127,11 @@ namespace QuizApp.Services
 
                 // Matched entries are removed from this list, so whatever is left afterwards
                 // belongs to questions no longer in the pack.
-                var dbn = _db.Connection.Table<QuestionMetadata>().ToList();
+                var storedMetadata = _db.Connection.Table<QuestionMetadata>().ToList();
 
                 foreach (var question in questionsDTO.Questions)
                 {
-                    var qm = dbn.Find(i => i.QuestionId == question.Id);
+                    var qm = storedMetadata.Find(i => i.QuestionId == question.Id);
 
                     if (qm == null)
                     {
@@ -162,11 +162,11 @@ namespace QuizApp.Services
                         }
 
                         _db.Connection.Update(qm);
-                        dbn.Remove(qm);
+                        storedMetadata.Remove(qm);
                     }
                 }
 
-                foreach (var i in dbn)
+                foreach (var i in storedMetadata)
                 {
                     _db.Connection.Delete(i);
                 }
@@ -188,22 +188,18 @@ namespace QuizApp.Services
         /// </summary>
         public bool GetContextWasShown(long contextId)
         {
-            var c = new QuestionContext { Id = contextId, Visited = true };
-            var cmdg = "select Visited from \"QuestionContext\" where Id = ?";
-            return _db.Connection.ExecuteScalar<bool>(cmdg, c.Id);
+            return _db.Connection.ExecuteScalar<bool>("select Visited from \"QuestionContext\" where Id = ?", contextId);
         }
         public void SetContextWasShown(long contextId)
         {
-            var c = new QuestionContext { Id = contextId, Visited = true };
-            var cmdug = "update QuestionContext set Visited = ? where Id = ?";
-            _db.Connection.Execute(cmdug, c.Visited, c.Id);
+            _db.Connection.Execute("update QuestionContext set Visited = ? where Id = ?", true, contextId);
         }
-        public TimeSpan GetQuestionNextOccurence(long questionId, QuestionStatus qs)
+        public TimeSpan GetQuestionNextOccurence(long questionId, QuestionStatus newStatus)
         {
             // First throws when the question is not in the cache, for example when it falls below
             // the current level filter.
             var question = _metadatataCache.Value.First(i => i.QuestionId == questionId);
-            return new QuestionNextOccurenceCalculator(question.AnsweredAtDate, question.ShowAgainAt, question.Status).Calculate(qs).Duration;
+            return new QuestionNextOccurenceCalculator(question.AnsweredAtDate, question.ShowAgainAt, question.Status).Calculate(newStatus).Duration;
         }
         public void SetAnswerWasWrong(long questionId)
         {
@@ -266,9 +262,7 @@ namespace QuizApp.Services
         }
         private void ResetContextWasShown()
         {
-            var c = new QuestionContext { Visited = false };
-            var cmdug = "update QuestionContext set Visited = ?";
-            _db.Connection.Execute(cmdug, c.Visited);
+            _db.Connection.Execute("update QuestionContext set Visited = ?", false);
         }
         public List<DictionaryGroup> GetDictionaryItems(string query)
         {
