@@ -20,7 +20,7 @@ namespace QuizApp
             Routing.RegisterRoute("AnswersPage", typeof(AnswersPage));
             Routing.RegisterRoute("SettingsPage", typeof(SettingsPage));
 
-            MessagingCenter.Subscribe<InAppBilling>(this, "UpdateShellItemBuyPro", (page) =>
+            MessagingCenter.Subscribe<InAppBilling>(this, InAppBilling.UpdateShellItemBuyPro, (page) =>
             {
                 // Tab items are changed on the main thread, since the purchase message can arrive
                 // from elsewhere.
